@@ -145,8 +145,8 @@ namespace XREngineService.sdk
             int errCode = 0;
             try
             {
-                // The source argument 0 is the same one used by GetCurrentSpeed. Both methods
-                // therefore return the same speed value.
+                // Source 0 reads the command speed. It differs from GetCurrentSpeed only in this
+                // argument.
                 double result = SafeNativeMethods.ecmSxSt_GetCurSpeed(netId, axisId, 0, ref errCode);
 
                 return HandleResultUtils.BuildHandleResult(errCode, result);
@@ -206,7 +206,7 @@ namespace XREngineService.sdk
         }
 
         /// <summary>
-        /// 获取当前轴的指令速度
+        /// 获取当前轴的反馈速度
         /// </summary>
         /// <param name="netId"></param>
         /// <param name="axisId"></param>
@@ -216,8 +216,9 @@ namespace XREngineService.sdk
             int errCode = 0;
             try
             {
-                // This call is identical to GetCommandSpeed, source argument included.
-                double result = SafeNativeMethods.ecmSxSt_GetCurSpeed(netId, axisId, 0, ref errCode);
+                // Source 1 reads the feedback speed, as GetCurrentPostiton reads the feedback
+                // position.
+                double result = SafeNativeMethods.ecmSxSt_GetCurSpeed(netId, axisId, 1, ref errCode);
 
                 return HandleResultUtils.BuildHandleResult(errCode, result);
             }
