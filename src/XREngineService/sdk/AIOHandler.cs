@@ -29,11 +29,11 @@ namespace XREngineService.sdk
            
             // A ref argument must be definitely assigned. 0 is what remains if the native call
             // leaves it unwritten.
-            int time = 0;
+            int errorType = 0;
             try
             {
-                int resultCode= SafeNativeMethods.ecaiGetNumChannels(netId, ref time);
-                return HandleResultUtils.BuildHandleResult<int>(time, resultCode);
+                int channelCount = SafeNativeMethods.ecaiGetNumChannels(netId, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, channelCount);
             }
             catch (Exception e)
             {
@@ -43,17 +43,16 @@ namespace XREngineService.sdk
         }
 
         /// <summary>
-        /// Looks up the slave ID that owns an AI channel. The native call writes the ID into the
-        /// ref argument.
+        /// Looks up the slave ID that owns an AI channel. The native call returns the ID.
         /// </summary>
         public static HandleResult<int> GetAISlaveIDByChannel(int netId,uint aiChannel)
         {
           
-            int time = 0;
+            int errorType = 0;
             try
             {
-                int resultCode = SafeNativeMethods.ecaiGetSlaveID(netId, aiChannel, ref time);
-                return HandleResultUtils.BuildHandleResult<int>(time, resultCode);
+                int slaveId = SafeNativeMethods.ecaiGetSlaveID(netId, aiChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, slaveId);
             }
             catch (Exception e)
             {
@@ -67,11 +66,11 @@ namespace XREngineService.sdk
         public static HandleResult<int> GetAISlaveIndexByChannel(int netId, uint aiChannel)
         {
 
-            int time = 0;
+            int errorType = 0;
             try
             {
-                int resultCode = SafeNativeMethods.ecaiGetSlaveIndex(netId, aiChannel, ref time);
-                return HandleResultUtils.BuildHandleResult<int>(time, resultCode);
+                int slaveIndex = SafeNativeMethods.ecaiGetSlaveIndex(netId, aiChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, slaveIndex);
             }
             catch (Exception e)
             {
@@ -83,15 +82,15 @@ namespace XREngineService.sdk
         /// 获取AI通道值输入值
         /// @param[in]     netId                          网络ID
         /// @param[in]     aiChannel                      AI通道
-        /// @param[out]    result                         AI通道输入值
+        /// @param[out]    value                          AI通道输入值
         /// </summary>
         public static HandleResult<int> GetAIChannelLValue(int netId, uint aiChannel)
         {
-            int result = 0;
+            int errorType = 0;
             try
             {
-                int resultCode = SafeNativeMethods.ecaiGetChanVal_I(netId, aiChannel, ref result);
-                return HandleResultUtils.BuildHandleResult<int>(result, resultCode);
+                int value = SafeNativeMethods.ecaiGetChanVal_I(netId, aiChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, value);
             }
             catch (Exception e)
             {
@@ -104,17 +103,17 @@ namespace XREngineService.sdk
         /// @param[in]     netId                          网络ID
         /// @param[in]     slvPhysAddr                    从属物理地址
         /// @param[in]     aiChannel                      AI通道
-        /// @param[out]    result                         AI通道输入值
+        /// @param[out]    value                          AI通道输入值
         /// </summary>
         public static HandleResult<int> GetAIChannelLValue(int netId, UInt16 slvPhysAddr, int aiChannel)
         {
             // This overload addresses the channel by slave physical address plus a channel number
             // local to that slave. The other overload uses a network-wide channel number.
-            int result = 0;
+            int errorType = 0;
             try
             {
-                int resultCode = SafeNativeMethods.ecaiGetChanVal_I_L(netId, slvPhysAddr, aiChannel, ref result);
-                return HandleResultUtils.BuildHandleResult<int>(result, resultCode);
+                int value = SafeNativeMethods.ecaiGetChanVal_I_L(netId, slvPhysAddr, aiChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, value);
             }
             catch (Exception e)
             {
@@ -123,20 +122,20 @@ namespace XREngineService.sdk
         }
 
         /// <summary>
-        /// The float read returns the value itself and reports the error through the ref argument.
-        /// This is the reverse of the integer reads.
+        /// The float read returns the value itself and reports the error through the ref argument,
+        /// as the integer reads do.
         /// </summary>
         public static HandleResult<double> GetAIChannelFValue(int netId, UInt16 slvPhysAddr, int aiChannel)
         {
             // Holds the error type. If the native side never writes it, it stays 0 and the read
             // counts as success.
-            int result = 0;
+            int errorType = 0;
             try
             {
                 // On a nonzero error type, Data still holds whatever double came back, next to the
                 // native error text.
-                double resultValue = SafeNativeMethods.ecaiGetChanVal_F_L(netId, slvPhysAddr, aiChannel, ref result);
-                return HandleResultUtils.BuildHandleResult<double>(result, resultValue);
+                double resultValue = SafeNativeMethods.ecaiGetChanVal_F_L(netId, slvPhysAddr, aiChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<double>(errorType, resultValue);
             }
             catch (Exception e)
             {
@@ -149,11 +148,11 @@ namespace XREngineService.sdk
         /// </summary>
         public static HandleResult<double> GetAIChannelFValue(int netId, uint aiChannel)
         {
-            int result = 0;
+            int errorType = 0;
             try
             {
-                double resultValue = SafeNativeMethods.ecaiGetChanVal_F(netId, aiChannel, ref result);
-                return HandleResultUtils.BuildHandleResult<double>(result, resultValue);
+                double resultValue = SafeNativeMethods.ecaiGetChanVal_F(netId, aiChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<double>(errorType, resultValue);
             }
             catch (Exception e)
             {
@@ -179,12 +178,12 @@ namespace XREngineService.sdk
         public static HandleResult<int> GetAOChannelsNum(int netId)
         {
 
-            // Holds the AO channel count written by the native call.
-            int time = 0;
+            // Holds the error type written by the native call.
+            int errorType = 0;
             try
             {
-                int resultCode = SafeNativeMethods.ecaoGetNumChannels(netId, ref time);
-                return HandleResultUtils.BuildHandleResult<int>(time, resultCode);
+                int channelCount = SafeNativeMethods.ecaoGetNumChannels(netId, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, channelCount);
             }
             catch (Exception e)
             {
@@ -198,11 +197,11 @@ namespace XREngineService.sdk
         public static HandleResult<int> GetAOSlaveIDByChannel(int netId, uint aoChannel)
         {
 
-            int time = 0;
+            int errorType = 0;
             try
             {
-                int resultCode = SafeNativeMethods.ecaoGetSlaveID(netId, aoChannel, ref time);
-                return HandleResultUtils.BuildHandleResult<int>(time, resultCode);
+                int slaveId = SafeNativeMethods.ecaoGetSlaveID(netId, aoChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, slaveId);
             }
             catch (Exception e)
             {
@@ -216,11 +215,11 @@ namespace XREngineService.sdk
         public static HandleResult<int> GetAOSlaveIndexByChannel(int netId, uint aoChannel)
         {
 
-            int time = 0;
+            int errorType = 0;
             try
             {
-                int resultCode = SafeNativeMethods.ecaoGetSlaveIndex(netId, aoChannel, ref time);
-                return HandleResultUtils.BuildHandleResult<int>(time, resultCode);
+                int slaveIndex = SafeNativeMethods.ecaoGetSlaveIndex(netId, aoChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, slaveIndex);
             }
             catch (Exception e)
             {
@@ -232,16 +231,16 @@ namespace XREngineService.sdk
         /// 获取AO通道值值
         /// @param[in]     netId                         网络ID
         /// @param[in]     aoChannel                     AO通道
-        /// @param[out]    result                        AO通道输出值
+        /// @param[out]    value                         AO通道输出值
         /// </summary>
         public static HandleResult<int> GetAOChannelValue(int netId, uint aoChannel)
         {
             // Reads back the value last set on an AO channel, as an integer.
-            int result = 0;
+            int errorType = 0;
             try
             {
-                int resultCode = SafeNativeMethods.ecaoGetOutValue_I(netId, aoChannel, ref result);
-                return HandleResultUtils.BuildHandleResult<int>(result, resultCode);
+                int value = SafeNativeMethods.ecaoGetOutValue_I(netId, aoChannel, ref errorType);
+                return HandleResultUtils.BuildHandleResult<int>(errorType, value);
             }
             catch (Exception e)
             {
@@ -259,12 +258,12 @@ namespace XREngineService.sdk
         public static HandleResult<bool> SetAOChannelValue(int netId, uint aoChannel, int outData)
         {
             // Error type from the native call. The bool the call returns becomes Data.
-            int result = 0;
+            int errorType = 0;
             try
             {
                 // outData goes to the native library unchanged. No range check is done here.
-                bool resultValue = SafeNativeMethods.ecaoSetChanVal_I(netId, aoChannel,outData, ref result);
-                return HandleResultUtils.BuildHandleResult<bool>(result, resultValue);
+                bool resultValue = SafeNativeMethods.ecaoSetChanVal_I(netId, aoChannel,outData, ref errorType);
+                return HandleResultUtils.BuildHandleResult<bool>(errorType, resultValue);
             }
             catch (Exception e)
             {
