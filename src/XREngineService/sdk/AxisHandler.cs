@@ -69,19 +69,19 @@ namespace XREngineService.sdk
         public static HandleResult StartHomeMove(int netId, byte axisId, int direction)
         {
             int errCode = 0;
-            const string api = "设置轴返回原点操作报错！";
+            const string errorMsg = "设置轴返回原点操作报错！";
             try
             {
                 // For command-style calls, BuildHandleResult receives both the return value and
                 // errCode, so either one can mark the call as failed.
                 int result = SafeNativeMethods.ecmHomeMot_MoveStart(netId, axisId, direction, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
                // The message carries the stack trace but not the exception message.
-               return  HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+               return  HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -189,12 +189,9 @@ namespace XREngineService.sdk
         public static HandleResult<SafeNativeMethods.EEcmMotStateId> GetMotState(int netId, int axisId)
         {
             int errCode = 0;
-            // -1 is never returned: on success the native value replaces it, and on exception the
-            // catch block returns without reading it.
-            int state = -1;
             try
             {
-                state = SafeNativeMethods.ecmSxSt_GetMotState(netId, axisId, ref errCode);
+                int state = SafeNativeMethods.ecmSxSt_GetMotState(netId, axisId, ref errCode);
                 // The raw int is cast to the enum without any range check, so an undefined value
                 // passes straight through.
                 return HandleResultUtils.BuildHandleResult(errCode, (SafeNativeMethods.EEcmMotStateId)state);
@@ -281,18 +278,18 @@ namespace XREngineService.sdk
         public static HandleResult SetOnOff(int netId, byte axisId, bool setOn)
         {
             int errCode = 0;
-            const string api = "设置轴伺服状态报错！";
+            const string errorMsg = "设置轴伺服状态报错！";
             try
             {
                 // The bool is mapped to the native flag: true sends 1 (servo on) and false sends
                 // 0.
                 int result = SafeNativeMethods.ecmSxCtl_SetSvon(netId, axisId, setOn ? 1 : 0, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -306,16 +303,16 @@ namespace XREngineService.sdk
         public static HandleResult SetHomeMode(int netId, int axisId, int homeMode)
         {
             int errCode = 0;
-            const string api = "设置轴Home模式报错！";
+            const string errorMsg = "设置轴Home模式报错！";
             try
             {
                 int result = SafeNativeMethods.ecmHomeCfg_SetMode(netId, axisId, homeMode, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -334,7 +331,7 @@ namespace XREngineService.sdk
             double decel, double specVel)
         {
             int errCode = 0;
-            const string api = "设置轴Home运行速度报错！";
+            const string errorMsg = "设置轴Home运行速度报错！";
             try
             {
                 // All speed-pattern values are handed straight to the native home configuration.
@@ -342,11 +339,11 @@ namespace XREngineService.sdk
                 int result = SafeNativeMethods.ecmHomeCfg_SetSpeedPatt(netId, axisId, speedMode, workSpeed, accel,
                     decel, specVel, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -360,18 +357,18 @@ namespace XREngineService.sdk
         public static HandleResult MoveDistance(int netId, byte axisId, int distance)
         {
             int errCode = 0;
-            const string api = "控制轴相对位置移动报错！";
+            const string errorMsg = "控制轴相对位置移动报错！";
             try
             {
                 // The distance is an int, so relative moves from this wrapper are whole units
                 // only. MoveTo, by contrast, takes a double.
                 int result = SafeNativeMethods.ecmSxMot_MoveStart(netId, axisId, distance, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -385,16 +382,16 @@ namespace XREngineService.sdk
         public static HandleResult MoveTo(int netId, byte axisId, double postiton)
         {
             int errCode = 0;
-            const string api = "控制轴移动到具体位置报错！";
+            const string errorMsg = "控制轴移动到具体位置报错！";
             try
             {
                 int result = SafeNativeMethods.ecmSxMot_MoveToStart(netId, axisId, postiton, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -407,7 +404,7 @@ namespace XREngineService.sdk
         public static HandleResult<SafeNativeMethods.EEcAlState> GetAlState(int netId, int axisId)
         {
             int errCode = 0;
-            const string api = "获取从服务器（轴）的AIState报错！";
+            const string errorMsg = "获取从服务器（轴）的AIState报错！";
             try
             {
                 // Slave-level calls take a slave index, not an axis id, so the axis has to be
@@ -430,7 +427,7 @@ namespace XREngineService.sdk
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult<SafeNativeMethods.EEcAlState>(api);
+                return HandleResultUtils.ErrorResult<SafeNativeMethods.EEcAlState>(errorMsg);
             }
         }
 
@@ -444,18 +441,18 @@ namespace XREngineService.sdk
         public static HandleResult VMove(int netId, byte axisId, bool dir)
         {
             int errCode = 0;
-            const string api = "控制某轴连续运动报错！";
+            const string errorMsg = "控制某轴连续运动报错！";
             try
             {
                 // The direction bool is mapped to 1 or 0 for the native call. Which physical
                 // direction each value means is set by the controller.
                 int result = SafeNativeMethods.ecmSxMot_VMoveStart(netId, axisId, dir ? 1 : 0, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -468,16 +465,16 @@ namespace XREngineService.sdk
         public static HandleResult ResetAlarm(int netId, byte axisId)
         {
             int errCode = 0;
-            const string api = "重置报警报错！";
+            const string errorMsg = "重置报警报错！";
             try
             {
                 int result = SafeNativeMethods.ecmSxCtl_ResetAlm(netId, axisId, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -490,18 +487,18 @@ namespace XREngineService.sdk
         public static HandleResult Stop(int netId, byte axisId)
         {
             int errCode = 0;
-            const string api = "控制某轴停止报错！";
+            const string errorMsg = "控制某轴停止报错！";
             try
             {
-                // Option 1 with mode 0 gives a normal stop. This matches the Delta option and
-                // automatic-deceleration mode described in StopMultiAxisMoving.
+                // isDecStop 1 gives a normal, decelerating stop; isWaitCompt 0 does not wait for
+                // the axis to come to rest.
                 int result = SafeNativeMethods.ecmSxMot_Stop(netId, axisId, 1, 0, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -514,18 +511,18 @@ namespace XREngineService.sdk
         public static HandleResult EmgStop(int netId, byte axisId)
         {
             int errCode = 0;
-            const string api = "控制某轴急停报错！";
+            const string errorMsg = "控制某轴急停报错！";
             try
             {
-                // This is the same call as Stop, but with option 0 instead of 1. The option is the
-                // only thing that separates an emergency stop from a normal stop.
+                // This is the same call as Stop, but with isDecStop 0 instead of 1: the axis stops
+                // at once, without deceleration.
                 int result = SafeNativeMethods.ecmSxMot_Stop(netId, axisId, 0, 0, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -539,7 +536,7 @@ namespace XREngineService.sdk
         public static HandleResult StartMultiAxisMoving(int netId, int[] axisList, double[] posList)
         {
             int errCode = 0;
-            const string api = "使多个轴同时移动到设定的位置报错！";
+            const string errorMsg = "使多个轴同时移动到设定的位置报错！";
             try
             {
                 // The count is taken from axisList alone. posList must hold at least as many
@@ -549,11 +546,11 @@ namespace XREngineService.sdk
                 // axisList[i] moves to posList[i]. The arrays are paired by index.
                 int result = SafeNativeMethods.ecmMxMot_MoveToStart(netId, cnt, axisList, posList, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
@@ -566,7 +563,7 @@ namespace XREngineService.sdk
         public static HandleResult StopMultiAxisMoving(int netId, int[] axisList)
         {
             int errCode = 0;
-            const string api = "使多个轴同时移动到设定的位置报错！";
+            const string errorMsg = "使多个轴同时移动到设定的位置报错！";
             // Option 1 selects Delta. The mode value only takes effect under this option.
             int option = 1; //选项 1:Delta 2:Sram
             // Mode 0 gives automatic deceleration; 1 would give an emergency stop.
@@ -577,11 +574,11 @@ namespace XREngineService.sdk
                 int cnt = axisList.Length;
                 int result = SafeNativeMethods.ecmMxMot_Stop(netId, cnt, axisList, option, mode, ref errCode);
 
-                return HandleResultUtils.BuildHandleResult(result, errCode, api);
+                return HandleResultUtils.BuildHandleResult(result, errCode, errorMsg);
             }
             catch (Exception exception)
             {
-                return HandleResultUtils.ErrorResult(api + "error:" + exception.StackTrace);
+                return HandleResultUtils.ErrorResult(errorMsg + "error:" + exception.StackTrace);
             }
         }
 
